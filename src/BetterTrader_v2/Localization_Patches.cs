@@ -33,6 +33,9 @@ namespace BetterTrader
         [HarmonyPostfix]
         [HarmonyPatch("SetupLanguage")]
         private static void SetupLanguagePostfix(Localization __instance) {
+            foreach (var token in tokens) {
+                AddWordReversePatch(__instance, tokenPrefix + token.Key, token.Value);
+            }
         }
     }
 }

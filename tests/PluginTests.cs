@@ -1,0 +1,135 @@
+using System.IO;
+using BetterTrader;
+using UnityEngine;
+using Xunit;
+
+public class PluginTests
+{
+    private readonly Host host = World.Host;
+
+    public PluginTests()
+    {
+        Terminal.m_cheat = true;
+        File.WriteAllText("adminlist.txt", Host.SteamID + "\n");
+    }
+
+    [Fact]
+    public void StartWritesTheGeneralSectionAndUsesTheValueEditedBeforeIt()
+    {
+        var config = File.ReadAllText(World.ConfigPath);
+        Assert.StartsWith("[General]\nTrader Base Coin Amount = 1234\n", config);
+        Assert.Contains("Trader Price Fluctuation Frequency = 3\n", config);
+        Assert.Equal("Trader coins was reset to 1234", World.Run("resettradercoins").Trim());
+    }
+
+    [Fact]
+    public void ItemsWithAnIconGetTheirSettingsUnderTheirEnglishNames()
+    {
+        Assert.Equal(new[] { "Coins", "Wood", "BronzeSword" }, BetterTrader.BetterTrader.TradeItemsConfig.Keys);
+        Assert.Equal(4, BetterTrader.BetterTrader.TradeItemsConfig["BronzeSword"].configEntries.Count);
+        Assert.Contains("[BronzeSword]\nPurchasable = False\nPurchase Price = 100\nSellable = False\nSell Price = 10\n", File.ReadAllText(World.ConfigPath));
+    }
+
+    [Fact]
+    public void AnotherLanguageReadsTheSavedEnglishNamesAndSkipsAnItemWithNone()
+    {
+        var other = new GameObject("ObjectDB").AddComponent<ObjectDB>();
+        other.m_items.AddRange(ObjectDB.instance.m_items);
+        var stone = new GameObject("item_stone").AddComponent<ItemDrop>();
+        stone.m_itemData.m_shared.m_name = "$item_stone";
+        stone.m_itemData.m_shared.m_icons = new[] { new Sprite() };
+        other.m_items.Add(stone.gameObject);
+        ItemKeyToEnglishLocalizationConverter.Conversions.Clear();
+        Localization.instance.SetupLanguage("Svenska");
+
+        var output = World.Output(() => ObjectDB.instance.CopyOtherDB(other));
+        Localization.instance.SetupLanguage("English");
+
+        Assert.Equal("BronzeSword", ItemKeyToEnglishLocalizationConverter.Conversions["$item_sword_bronze"]);
+        Assert.Contains("Cannot add [$item_stone] to ObjectDBCache", output);
+        Assert.Equal(3, BetterTrader.BetterTrader.TradeItemsConfig.Count);
+    }
+
+    [Fact]
+    public void LanguageSetupAddsTheTradersTokens()
+    {
+        Localization.instance.SetupLanguage("English");
+        Assert.Equal("Sell", Localization.instance.Localize("$bt_sell"));
+    }
+
+    [Fact]
+    public void MorningsCountDaysFromTheSavedCountersAndActAtTheirFrequencies()
+    {
+        PlayerPrefs.SetInt("BetterTrader_daysSinceLastTraderPriceFluctuation", 1);
+        PlayerPrefs.SetInt("BetterTrader_daysSinceLastTraderCoinsRefresh", 0);
+        BetterTrader.BetterTrader.daysSinceLastTraderPriceFluctuation = -1;
+        BetterTrader.BetterTrader.daysSinceLastTraderCoinsRefresh = -1;
+        Trader_Patches.UpdateTraderCoins(5);
+
+        var first = World.Run("morning");
+        Assert.DoesNotContain("new prices", first);
+        Assert.Contains("[TopLeft] The Trader just stocked up on coins!", first);
+        Assert.Equal("1234", BetterTrader.BetterTrader.TraderCoinsText.text);
+
+        var second = World.Run("morning");
+        Assert.Contains("[TopLeft] The Trader has new prices!", second);
+        Assert.DoesNotContain("stocked up", second);
+        Assert.True(BetterTrader.BetterTrader.shouldFluctuateTraderPrices);
+        Assert.Equal(0, PlayerPrefs.GetInt("BetterTrader_daysSinceLastTraderPriceFluctuation", -1));
+        Assert.Equal("True", PlayerPrefs.GetString("BetterTrader_shouldFluctuateTraderPrices", ""));
+    }
+
+    [Fact]
+    public void ConsoleCommandsRunOnlyWithCheatsOn()
+    {
+        Terminal.m_cheat = false;
+        Assert.Equal("", World.Run("settradercoins 77"));
+        Assert.Contains("Dev commands: True", World.Run("devcommands"));
+        Assert.Contains("[Better Trader]\nresettradercoins - resets", World.Run("help"));
+        Assert.Contains("Syntax: settradercoins [amount]", World.Run("settradercoins", "settradercoins many"));
+        Assert.Equal("Trader coins was set to 77", World.Run("settradercoins 77").Trim());
+        Assert.Equal("77", BetterTrader.BetterTrader.TraderCoinsText.text);
+    }
+
+    [Fact]
+    public void InfiniteCoinCommandsToggleTheirFlags()
+    {
+        CheatStates.TraderInfiniteCoins = CheatStates.PlayerInfiniteCoins = false;
+        Assert.Contains("SetTraderInfiniteCoins: True", World.Run("settraderinfinitecoins"));
+        Assert.Contains("SetPlayerInfiniteCoins: True", World.Run("setplayerinfinitecoins"));
+        Assert.True(CheatStates.TraderInfiniteCoins && CheatStates.PlayerInfiniteCoins);
+        Assert.Contains("SetPlayerInfiniteCoins: False", World.Run("setplayerinfinitecoins"));
+        CheatStates.TraderInfiniteCoins = false;
+    }
+
+    [Fact]
+    public void DiscoverTraderMarksTheTradersIcon()
+    {
+        Assert.Contains("Force discovered Trader!", World.Run("discovertrader"));
+        Assert.True(ZoneSystem.instance.GetLocationList()[0].m_location.m_iconAlways);
+    }
+
+    [Fact]
+    public void ServerAnswersAdminsOnly()
+    {
+        host.player.transform.position = new Vector3();
+        File.WriteAllText("adminlist.txt", "76561198000000002\n");
+        World.Run("gototrader");
+        Assert.Equal(new Vector3(), host.player.transform.position);
+        Assert.Contains("Admin [0][76561198000000002]", World.Run("getadminlist"));
+
+        File.WriteAllText("adminlist.txt", Host.SteamID + "\n");
+        World.Run("gototrader");
+        Assert.Equal(ZoneSystem.instance.GetLocationList()[0].m_position, host.player.transform.position);
+    }
+
+    [Fact]
+    public void ResetTraderCoinsRpcObeysOnlyAnAdmin()
+    {
+        Trader_Patches.UpdateTraderCoins(5);
+        ZRoutedRpc.instance.InvokeRoutedRPC(ZRoutedRpc.Everybody, "BetterTrader_RequestResetTraderCoins", "76561198000000002");
+        Assert.Equal(5, Trader_Patches.traderCoins);
+        ZRoutedRpc.instance.InvokeRoutedRPC(ZRoutedRpc.Everybody, "BetterTrader_RequestResetTraderCoins", Host.SteamID.ToString());
+        Assert.Equal(1234, Trader_Patches.traderCoins);
+    }
+}
