@@ -1,6 +1,7 @@
 // The example host: it plays the game's part. It loads Better Trader as BepInEx does, builds a small English world,
 // then reads lines from standard input: the verbs in Run, and any other line is typed into the game's console.
 using System.Collections.Generic;
+using BetterTrader.Patches;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,12 +9,6 @@ using UnityEngine.UI;
 public class Host
 {
     public const ulong SteamID = 76561198000000001;
-    private static readonly Dictionary<string, string> itemNames = new Dictionary<string, string>()
-    {
-        {"item_coins", "Coins"},
-        {"item_wood", "Wood"},
-        {"item_sword_bronze", "Bronze Sword"},
-    };
     public readonly Player player;
     private readonly Console console;
     private readonly EnvMan envMan = new EnvMan();
@@ -24,11 +19,10 @@ public class Host
         System.Console.WriteLine($"Signed in to Steam as {SteamUser.GetSteamID()}");
         new GameObject("BepInEx_Manager").AddComponent<BetterTrader.BetterTrader>();
         Localization.instance.SetupLanguage("English");
-        foreach (var word in itemNames) Localization.instance.AddWord(word.Key, word.Value);
         new GameObject("ZNet").AddComponent<ZNet>();
         new Game().Start();
 
-        var items = new List<GameObject> { Item("$item_coins", true), Item("$item_wood", true), Item("$item_sword_bronze", true), Item("$item_noicon", false) };
+        var items = new List<GameObject> { Item("$item_coins", "Coins"), Item("$item_wood", "Wood"), Item("$item_sword_bronze", "Bronze Sword"), Item("$item_noicon", null) };
         var objectDB = new GameObject("ObjectDB");
         objectDB.SetActive(false);
         objectDB.AddComponent<ObjectDB>().m_items = items;
@@ -59,27 +53,71 @@ public class Host
         console.m_input = console.gameObject.AddComponent<InputField>();
     }
 
-    private static GameObject Item(string name, bool hasIcon)
+    // An item prefab with its English name; one without a name has no icon either
+    private static GameObject Item(string name, string englishName)
     {
         var prefab = new GameObject(name.Substring(1));
         var itemDrop = prefab.AddComponent<ItemDrop>();
         itemDrop.m_itemData.m_shared.m_name = name;
-        if (hasIcon) itemDrop.m_itemData.m_shared.m_icons = new[] { new Sprite() };
+        if (englishName == null) return prefab;
+        Localization.instance.AddWord(name.Substring(1), englishName);
+        itemDrop.m_itemData.m_shared.m_icons = new[] { new Sprite() };
         return prefab;
     }
 
     public void Run(string line)
     {
-        switch (line.Split(' ')[0])
+        var verb = line.Split(' ')[0];
+        var argument = line.Substring(verb.Length).Trim();
+        switch (verb)
         {
             case "morning":
                 envMan.OnMorning();
+                break;
+            case "trade":
+                StoreGui.instance.Show();
+                PrintStore();
+                break;
+            case "buy":
+            case "sell":
+                foreach (Transform child in (verb == "buy" ? StoreGui_Patches.traderListView : StoreGui_Patches.playerListView).content)
+                {
+                    if (child.gameObject.name != argument) continue;
+                    child.GetComponent<Button>().Press();
+                    break;
+                }
+                PrintStore();
+                break;
+            case "filter":
+                var filter = StoreGui_Patches.traderListView.itemNameFilter;
+                if (argument == "") filter.DeactivateInputField();
+                else filter.ActivateInputField();
+                filter.text = argument;
+                PrintStore();
+                break;
+            case "walk":
+                player.SetControls(new Vector3(0, 0, 1));
+                System.Console.WriteLine($"The player stands at {player.transform.position}");
                 break;
             default:
                 console.m_input.text = line;
                 console.InputText();
                 break;
         }
+    }
+
+    private void PrintStore()
+    {
+        foreach (var listView in new[] { StoreGui_Patches.traderListView, StoreGui_Patches.playerListView })
+        {
+            System.Console.WriteLine(listView.gameObject.name + ":");
+            foreach (Transform child in listView.content)
+            {
+                if (child.gameObject.activeSelf) System.Console.WriteLine("  " + child.GetComponent<Text>().text);
+            }
+        }
+        System.Console.WriteLine($"Trader coins: {BetterTrader.BetterTrader.TraderCoinsText.text}");
+        System.Console.WriteLine($"Player coins: {player.GetInventory().CountItems("$item_coins")}");
     }
 
     public static void Main()

@@ -10,13 +10,11 @@ namespace UnityEngine
     public class Object
     {
         public string name;
-        private bool m_destroyed;
 
-        public static implicit operator bool(Object obj) => obj is not null && !obj.m_destroyed;
+        public static implicit operator bool(Object obj) => obj is not null;
 
         public static void Destroy(Object obj)
         {
-            obj.m_destroyed = true;
             if (obj is GameObject gameObject)
             {
                 gameObject.transform.SetParent(null);
@@ -104,12 +102,7 @@ namespace UnityEngine
     {
         public float x, y, z;
 
-        public Vector3(float x, float y, float z)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-        }
+        public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 

@@ -1,5 +1,4 @@
-// Stand-in for Valheim's game classes (global namespace): only the members that Better Trader and the example host call or patch,
-// each doing the small thing the game does there. RPCs are routed within this one process.
+// Stand-in for Valheim's game classes: only what Better Trader and the example host call or patch. RPCs are routed within this process.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -83,7 +82,6 @@ public class Player : MonoBehaviour
 
     public bool CanMove() => true;
 
-    // The game stores the direction for its next physics step; here the step is taken at once
     public void SetControls(Vector3 movedir)
     {
         if (CanMove()) transform.position += movedir;
@@ -178,7 +176,7 @@ public class SyncedList
 
     public SyncedList(string path) => m_path = path;
 
-    public List<string> GetList() => File.Exists(m_path) ? File.ReadAllLines(m_path).Select(line => line.Trim()).Where(line => line != "").ToList() : new List<string>();
+    public List<string> GetList() => File.Exists(m_path) ? File.ReadAllLines(m_path).ToList() : new List<string>();
 }
 
 public class ZPackage
@@ -293,7 +291,6 @@ public class ZNet : MonoBehaviour
 
     public void OnNewConnection(ZNetPeer peer) => peer.m_rpc.Register<ZPackage>("PeerInfo", RPC_PeerInfo);
 
-    // The game reads the peer's name, version and password here
     public void RPC_PeerInfo(ZRpc rpc, ZPackage pkg) { }
 }
 

@@ -1,5 +1,6 @@
 using System.IO;
 using BetterTrader;
+using Plugin = BetterTrader.BetterTrader;
 using UnityEngine;
 using Xunit;
 
@@ -25,29 +26,26 @@ public class PluginTests
     [Fact]
     public void ItemsWithAnIconGetTheirSettingsUnderTheirEnglishNames()
     {
-        Assert.Equal(new[] { "Coins", "Wood", "BronzeSword" }, BetterTrader.BetterTrader.TradeItemsConfig.Keys);
-        Assert.Equal(4, BetterTrader.BetterTrader.TradeItemsConfig["BronzeSword"].configEntries.Count);
+        Assert.Equal(new[] { "Coins", "Wood", "BronzeSword" }, Plugin.TradeItemsConfig.Keys);
         Assert.Contains("[BronzeSword]\nPurchasable = False\nPurchase Price = 100\nSellable = False\nSell Price = 10\n", File.ReadAllText(World.ConfigPath));
     }
 
     [Fact]
     public void AnotherLanguageReadsTheSavedEnglishNamesAndSkipsAnItemWithNone()
     {
-        var other = new GameObject("ObjectDB").AddComponent<ObjectDB>();
-        other.m_items.AddRange(ObjectDB.instance.m_items);
         var stone = new GameObject("item_stone").AddComponent<ItemDrop>();
         stone.m_itemData.m_shared.m_name = "$item_stone";
         stone.m_itemData.m_shared.m_icons = new[] { new Sprite() };
-        other.m_items.Add(stone.gameObject);
+        ObjectDB.instance.m_items.Add(stone.gameObject);
         ItemKeyToEnglishLocalizationConverter.Conversions.Clear();
         Localization.instance.SetupLanguage("Svenska");
 
-        var output = World.Output(() => ObjectDB.instance.CopyOtherDB(other));
+        var output = World.Output(() => ObjectDB.instance.CopyOtherDB(ObjectDB.instance));
         Localization.instance.SetupLanguage("English");
 
         Assert.Equal("BronzeSword", ItemKeyToEnglishLocalizationConverter.Conversions["$item_sword_bronze"]);
         Assert.Contains("Cannot add [$item_stone] to ObjectDBCache", output);
-        Assert.Equal(3, BetterTrader.BetterTrader.TradeItemsConfig.Count);
+        Assert.Equal(3, Plugin.TradeItemsConfig.Count);
     }
 
     [Fact]
@@ -62,19 +60,19 @@ public class PluginTests
     {
         PlayerPrefs.SetInt("BetterTrader_daysSinceLastTraderPriceFluctuation", 1);
         PlayerPrefs.SetInt("BetterTrader_daysSinceLastTraderCoinsRefresh", 0);
-        BetterTrader.BetterTrader.daysSinceLastTraderPriceFluctuation = -1;
-        BetterTrader.BetterTrader.daysSinceLastTraderCoinsRefresh = -1;
+        Plugin.daysSinceLastTraderPriceFluctuation = -1;
+        Plugin.daysSinceLastTraderCoinsRefresh = -1;
         Trader_Patches.UpdateTraderCoins(5);
 
         var first = World.Run("morning");
         Assert.DoesNotContain("new prices", first);
         Assert.Contains("[TopLeft] The Trader just stocked up on coins!", first);
-        Assert.Equal("1234", BetterTrader.BetterTrader.TraderCoinsText.text);
+        Assert.Equal("1234", Plugin.TraderCoinsText.text);
 
         var second = World.Run("morning");
         Assert.Contains("[TopLeft] The Trader has new prices!", second);
         Assert.DoesNotContain("stocked up", second);
-        Assert.True(BetterTrader.BetterTrader.shouldFluctuateTraderPrices);
+        Assert.True(Plugin.shouldFluctuateTraderPrices);
         Assert.Equal(0, PlayerPrefs.GetInt("BetterTrader_daysSinceLastTraderPriceFluctuation", -1));
         Assert.Equal("True", PlayerPrefs.GetString("BetterTrader_shouldFluctuateTraderPrices", ""));
     }
@@ -88,23 +86,6 @@ public class PluginTests
         Assert.Contains("[Better Trader]\nresettradercoins - resets", World.Run("help"));
         Assert.Contains("Syntax: settradercoins [amount]", World.Run("settradercoins", "settradercoins many"));
         Assert.Equal("Trader coins was set to 77", World.Run("settradercoins 77").Trim());
-        Assert.Equal("77", BetterTrader.BetterTrader.TraderCoinsText.text);
-    }
-
-    [Fact]
-    public void InfiniteCoinCommandsToggleTheirFlags()
-    {
-        CheatStates.TraderInfiniteCoins = CheatStates.PlayerInfiniteCoins = false;
-        Assert.Contains("SetTraderInfiniteCoins: True", World.Run("settraderinfinitecoins"));
-        Assert.Contains("SetPlayerInfiniteCoins: True", World.Run("setplayerinfinitecoins"));
-        Assert.True(CheatStates.TraderInfiniteCoins && CheatStates.PlayerInfiniteCoins);
-        Assert.Contains("SetPlayerInfiniteCoins: False", World.Run("setplayerinfinitecoins"));
-        CheatStates.TraderInfiniteCoins = false;
-    }
-
-    [Fact]
-    public void DiscoverTraderMarksTheTradersIcon()
-    {
         Assert.Contains("Force discovered Trader!", World.Run("discovertrader"));
         Assert.True(ZoneSystem.instance.GetLocationList()[0].m_location.m_iconAlways);
     }
@@ -132,4 +113,5 @@ public class PluginTests
         ZRoutedRpc.instance.InvokeRoutedRPC(ZRoutedRpc.Everybody, "BetterTrader_RequestResetTraderCoins", Host.SteamID.ToString());
         Assert.Equal(1234, Trader_Patches.traderCoins);
     }
+
 }

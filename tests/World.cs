@@ -5,7 +5,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The example's world, started once for the whole run (Harmony patches are process-wide)
+// The example's world, started once (Harmony patches are process-wide)
 public static class World
 {
     public const string ConfigPath = "BepInEx/config/Menthus.bepinex.plugins.BetterTrader.cfg";
@@ -19,7 +19,6 @@ public static class World
         return new Host();
     }
 
-    // What the game and the plug-in print while the host runs these lines
     public static string Run(params string[] lines) => Output(() => lines.ToList().ForEach(Host.Run));
 
     public static string Output(Action action)
@@ -27,8 +26,8 @@ public static class World
         var output = new StringWriter();
         var previous = System.Console.Out;
         System.Console.SetOut(output);
-        try { action(); }
-        finally { System.Console.SetOut(previous); }
+        action();
+        System.Console.SetOut(previous);
         return output.ToString();
     }
 }
