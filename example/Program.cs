@@ -99,11 +99,31 @@ public class Host
                 player.SetControls(new Vector3(0, 0, 1));
                 System.Console.WriteLine($"The player stands at {player.transform.position}");
                 break;
+            case "join":
+                ReadAsClient(Connect());
+                break;
             default:
                 console.m_input.text = line;
                 console.InputText();
                 break;
         }
+    }
+
+    // A client joins this server: the connection's two ends; the client's end reads what came later
+    public ZRpc Connect()
+    {
+        var serverEnd = new ZRpc();
+        var clientEnd = new ZRpc(serverEnd);
+        ZNet.instance.OnNewConnection(new ZNetPeer(clientEnd));
+        ZNet.instance.RPC_PeerInfo(serverEnd, new ZPackage());
+        return clientEnd;
+    }
+
+    public void ReadAsClient(ZRpc clientEnd)
+    {
+        ZNet.instance.m_isServer = false;
+        clientEnd.Update();
+        ZNet.instance.m_isServer = true;
     }
 
     private void PrintStore()

@@ -114,4 +114,18 @@ public class PluginTests
         Assert.Equal(1234, Trader_Patches.traderCoins);
     }
 
+    [Fact]
+    public void AJoiningClientGetsTheServersTraderStateAndSettings()
+    {
+        var general = Plugin.GeneralConfigurations["TraderCoinRefreshFrequency"];
+        var sellable = Plugin.TradeItemsConfig["Wood"].configEntries["Sellable"];
+        var server = (general.BoxedValue, sellable.BoxedValue, Trader_Patches.traderCoins, Plugin.shouldFluctuateTraderPrices);
+        var clientEnd = host.Connect();
+        general.BoxedValue = 9;
+        sellable.BoxedValue = !(bool) sellable.BoxedValue;
+        Trader_Patches.UpdateTraderCoins(server.Item3 + 1);
+        Plugin.shouldFluctuateTraderPrices = !server.Item4;
+        host.ReadAsClient(clientEnd);
+        Assert.Equal(server, (general.BoxedValue, sellable.BoxedValue, Trader_Patches.traderCoins, Plugin.shouldFluctuateTraderPrices));
+    }
 }
