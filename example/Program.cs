@@ -1,5 +1,4 @@
-// The example host: it plays the game's part. It loads Better Trader as BepInEx does, builds a small English world,
-// then reads lines from standard input: the verbs in Run, and any other line is typed into the game's console.
+// The example host: it plays the game's part (see the README).
 using System.Collections.Generic;
 using BetterTrader.Patches;
 using Steamworks;

@@ -1,4 +1,4 @@
-// Stand-in for BepInEx: the plug-in base class and its attribute, a config file that really reads and writes, and a logger to standard output.
+// Stand-in for BepInEx: the plug-in base, a config file that really reads and writes, a logger to standard output.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,7 +11,6 @@ using UnityEngine;
 
 namespace BepInEx
 {
-    [AttributeUsage(AttributeTargets.Class)]
     public class BepInPlugin : Attribute
     {
         public readonly string GUID, Name;
@@ -66,7 +65,7 @@ namespace BepInEx.Configuration
 
     public class ConfigFile
     {
-        // What the file says, bound or not: kept, and written back, as BepInEx keeps orphaned entries
+        // What the file says, bound or not, is kept and written back
         private readonly Dictionary<(string section, string key), string> m_fileValues = new Dictionary<(string, string), string>();
         private readonly List<ConfigEntryBase> m_entries = new List<ConfigEntryBase>();
         public string ConfigFilePath { get; }

@@ -1,4 +1,4 @@
-// Stand-in for Unity (UnityEngine, UnityEngine.Events, UnityEngine.UI): only the members that Better Trader and the example host call.
+// Stand-in for Unity: only the members that Better Trader and the example host call.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -111,7 +111,6 @@ namespace UnityEngine
 
     public class Sprite : Object { }
 
-    [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute { }
 
     public static class PlayerPrefs

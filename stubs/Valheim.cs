@@ -68,7 +68,7 @@ public class Inventory
 
 public class MessageHud
 {
-    public enum MessageType { TopLeft = 1, Center = 2 }
+    public enum MessageType { TopLeft, Center }
 }
 
 public class Player : MonoBehaviour
@@ -235,13 +235,13 @@ public class ZRoutedRpc
     // On a listen server the server is this peer
     private long GetServerPeerID() => m_id;
 
-    // Calls f with the sender and as many of the arguments as it takes; a package arrives as a new one, read from its start
+    // Calls f with the sender and the arguments that it takes; a package arrives as a copy
     internal static void Call(Delegate f, object sender, object[] parameters) =>
         f.DynamicInvoke(parameters.Prepend(sender).Take(f.Method.GetParameters().Length)
             .Select(parameter => parameter is ZPackage package ? new ZPackage(package.GetArray()) : parameter).ToArray());
 }
 
-// One end of a connection: what one end invokes reaches the other end's handlers when that end next reads (Update)
+// One end of a connection: what the other end invokes arrives when this end reads (Update)
 public class ZRpc
 {
     private ZRpc m_other;

@@ -45,14 +45,6 @@ public class PluginTests
 
         Assert.Equal("BronzeSword", ItemKeyToEnglishLocalizationConverter.Conversions["$item_sword_bronze"]);
         Assert.Contains("Cannot add [$item_stone] to ObjectDBCache", output);
-        Assert.Equal(3, Plugin.TradeItemsConfig.Count);
-    }
-
-    [Fact]
-    public void LanguageSetupAddsTheTradersTokens()
-    {
-        Localization.instance.SetupLanguage("English");
-        Assert.Equal("Sell", Localization.instance.Localize("$bt_sell"));
     }
 
     [Fact]

@@ -15,7 +15,6 @@ public static class World
     {
         Directory.CreateDirectory("BepInEx/config");
         File.WriteAllText(ConfigPath, "[General]\nTrader Base Coin Amount = 1234\n");
-        Terminal.m_cheat = true;
         return new Host();
     }
 
