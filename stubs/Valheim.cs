@@ -265,9 +265,15 @@ public class ZRpc
     }
 }
 
+public interface ISocket
+{
+    string GetHostName();
+}
+
 public class ZNetPeer
 {
     public ZRpc m_rpc;
+    public ISocket m_socket;
 
     public ZNetPeer(ZRpc rpc) => m_rpc = rpc;
 }
@@ -288,6 +294,9 @@ public class ZNet : MonoBehaviour
     public bool IsServer() => m_isServer;
 
     public bool IsDedicated() => false;
+
+    // Routed calls here come only from this host
+    public ZNetPeer GetPeer(long uid) => null;
 
     public void OnNewConnection(ZNetPeer peer) => peer.m_rpc.Register<ZPackage>("PeerInfo", RPC_PeerInfo);
 

@@ -86,23 +86,19 @@ public class PluginTests
     public void ServerAnswersAdminsOnly()
     {
         host.player.transform.position = new Vector3();
+        Trader_Patches.UpdateTraderCoins(5);
         File.WriteAllText("adminlist.txt", "76561198000000002\n");
         World.Run("gototrader");
+        ZRoutedRpc.instance.InvokeRoutedRPC(ZRoutedRpc.Everybody, "BetterTrader_RequestGotoTrader", "76561198000000002");
+        ZRoutedRpc.instance.InvokeRoutedRPC(ZRoutedRpc.Everybody, "BetterTrader_RequestResetTraderCoins", "76561198000000002");
         Assert.Equal(new Vector3(), host.player.transform.position);
+        Assert.Equal(5, Trader_Patches.traderCoins);
         Assert.Contains("Admin [0][76561198000000002]", World.Run("getadminlist"));
 
         File.WriteAllText("adminlist.txt", Host.SteamID + "\n");
         World.Run("gototrader");
+        ZRoutedRpc.instance.InvokeRoutedRPC(ZRoutedRpc.Everybody, "BetterTrader_RequestResetTraderCoins", "");
         Assert.Equal(ZoneSystem.instance.GetLocationList()[0].m_position, host.player.transform.position);
-    }
-
-    [Fact]
-    public void ResetTraderCoinsRpcObeysOnlyAnAdmin()
-    {
-        Trader_Patches.UpdateTraderCoins(5);
-        ZRoutedRpc.instance.InvokeRoutedRPC(ZRoutedRpc.Everybody, "BetterTrader_RequestResetTraderCoins", "76561198000000002");
-        Assert.Equal(5, Trader_Patches.traderCoins);
-        ZRoutedRpc.instance.InvokeRoutedRPC(ZRoutedRpc.Everybody, "BetterTrader_RequestResetTraderCoins", Host.SteamID.ToString());
         Assert.Equal(1234, Trader_Patches.traderCoins);
     }
 

@@ -30,7 +30,7 @@ namespace BetterTrader
         static void RPC_RequestResetTraderCoins(long sender, string steamID)
         {
             BetterTrader.Log($"Player {sender} requested to reset Trader coins!");
-            if (!ZNet.instance.IsServer() || !IsAdmin(steamID))
+            if (!ZNet.instance.IsServer() || !IsAdmin(sender))
             {
                 return;
             }
@@ -46,7 +46,7 @@ namespace BetterTrader
         static void RPC_RequestGotoTrader(long sender, string steamID)
         {
             BetterTrader.Log($"Player {sender} requested to go to Trader!");
-            if (!ZNet.instance.IsServer() || !IsAdmin(steamID))
+            if (!ZNet.instance.IsServer() || !IsAdmin(sender))
             {
                 return;
             }
@@ -163,8 +163,10 @@ namespace BetterTrader
             }
         }
 
-        static bool IsAdmin(string steamID)
+        // A sender without a peer is this host
+        static bool IsAdmin(long sender)
         {
+            var steamID = ZNet.instance.GetPeer(sender)?.m_socket.GetHostName() ?? SteamUser.GetSteamID().ToString();
             List<string> list = (AccessTools.Field(typeof(ZNet), "m_adminList").GetValue(ZNet.instance) as SyncedList)?.GetList();
             return list != null && list.Contains(steamID);
         }
