@@ -113,7 +113,11 @@ public class PluginTests
         sellable.BoxedValue = !(bool) sellable.BoxedValue;
         Trader_Patches.UpdateTraderCoins(server.Item3 + 1);
         Plugin.shouldFluctuateTraderPrices = !server.Item4;
+        Plugin.GeneralConfigurations.Remove("TraderHasCoins", out var hasCoins);
+        Plugin.TradeItemsConfig.Remove("Coins", out var coins);
         host.ReadAsClient(clientEnd);
+        Plugin.GeneralConfigurations["TraderHasCoins"] = hasCoins;
+        Plugin.TradeItemsConfig["Coins"] = coins;
         Assert.Equal(server, (general.BoxedValue, sellable.BoxedValue, Trader_Patches.traderCoins, Plugin.shouldFluctuateTraderPrices));
     }
 }

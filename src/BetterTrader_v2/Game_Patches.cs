@@ -119,6 +119,7 @@ namespace BetterTrader
                     if(BetterTrader.GeneralConfigurations.TryGetValue(prefix, out var config)){
                         SetConfigEntry(config, zPackage);
                     } else {
+                        SetConfigEntry(null, zPackage);
                         BetterTrader.Log();
                         BetterTrader.Log($"[{prefix}] missing! This may be a typo in the server's config file, reach out to administration.");
                     }
@@ -134,6 +135,8 @@ namespace BetterTrader
                     if (BetterTrader.TradeItemsConfig.TryGetValue(prefix, out var traderItem)) {
                         SetConfigEntry(traderItem.configEntries[zPackage.ReadString()], zPackage);
                     } else {
+                        zPackage.ReadString();
+                        SetConfigEntry(null, zPackage);
                         BetterTrader.Log();
                         BetterTrader.Log($"[{prefix}] missing! You're either missing a mod or this item wasn't added to Better Trader's ObjectDBCache properly!");
                     }
@@ -146,20 +149,20 @@ namespace BetterTrader
             if (type == typeof(bool).ToString())
             {
                 var value = zPackage.ReadBool();
-                BetterTrader.Log($"{configEntry.Definition.Key} set to {value}");
-                configEntry.BoxedValue = value;
+                BetterTrader.Log($"{configEntry?.Definition.Key} set to {value}");
+                configEntry?.BoxedValue = value;
             }
             else if (type == typeof(int).ToString())
             {
                 var value = zPackage.ReadInt();
-                BetterTrader.Log($"{configEntry.Definition.Key} set to {value}");
-                configEntry.BoxedValue = value;
+                BetterTrader.Log($"{configEntry?.Definition.Key} set to {value}");
+                configEntry?.BoxedValue = value;
             }
             else if (type == typeof(float).ToString())
             {
                 var value = zPackage.ReadSingle();
-                BetterTrader.Log($"{configEntry.Definition.Key} set to {value}");
-                configEntry.BoxedValue = value;
+                BetterTrader.Log($"{configEntry?.Definition.Key} set to {value}");
+                configEntry?.BoxedValue = value;
             }
         }
 
