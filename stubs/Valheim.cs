@@ -41,12 +41,14 @@ public class Inventory
 
     public int CountItems(string name) => m_inventory.Where(item => item.m_shared.m_name == name).Sum(item => item.m_stack);
 
-    public void AddItem(GameObject prefab, int amount)
+    public bool AddItem(GameObject prefab, int amount)
     {
         var shared = prefab.GetComponent<ItemDrop>().m_itemData.m_shared;
         var stack = m_inventory.FirstOrDefault(item => item.m_shared == shared);
-        if (stack == null) m_inventory.Add(new ItemDrop.ItemData { m_shared = shared, m_stack = amount });
-        else stack.m_stack += amount;
+        if (stack != null) stack.m_stack += amount;
+        else if (m_inventory.Count < 8 * 4) m_inventory.Add(new ItemDrop.ItemData { m_shared = shared, m_stack = amount });
+        else return false;
+        return true;
     }
 
     public void RemoveItem(ItemDrop.ItemData item, int amount)

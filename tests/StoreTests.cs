@@ -47,9 +47,12 @@ public class StoreTests
     }
 
     [Fact]
-    public void BuyingPaysTheTraderAndAPlayerWhoCannotPayGetsNothing()
+    public void BuyingPaysTheTraderAndAPlayerWhoCannotPayOrHoldItGetsNothing()
     {
-        Assert.EndsWith("Trader coins: 1150\nPlayer coins: 50\n", World.Run("trade", "buy Bronze Sword"));
+        inventory.RemoveItem("$item_wood", 10);
+        inventory.GetAllItems().AddRange(Enumerable.Repeat(new ItemDrop.ItemData { m_shared = { m_name = "" } }, 30));
+        Assert.EndsWith("Trader coins: 1000\nPlayer coins: 200\n", World.Run("trade", "buy Wood"));
+        Assert.EndsWith("Trader coins: 1150\nPlayer coins: 50\n", World.Run("buy Bronze Sword"));
         Assert.Contains("You don't have enough coins!", World.Run("buy Bronze Sword"));
         Assert.Equal(2, inventory.CountItems("$item_sword_bronze"));
         Assert.Equal(1150, Trader_Patches.traderCoins);

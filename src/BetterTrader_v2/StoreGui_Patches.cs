@@ -109,8 +109,8 @@ namespace BetterTrader.Patches
                 Player.m_localPlayer.Message(MessageHud.MessageType.Center, "You don't have enough coins!");
                 return;
             }
+            if (!inventory.AddItem(traderItem.itemDrop.gameObject, element.tradeAmount)) return;
             inventory.RemoveItem(coinName, cost);
-            inventory.AddItem(traderItem.itemDrop.gameObject, element.tradeAmount);
             ChangeTraderCoins(cost);
         }
 
