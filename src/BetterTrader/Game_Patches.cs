@@ -1,5 +1,4 @@
 using HarmonyLib;
-using System;
 using System.Collections.Generic;
 using Steamworks;
 using UnityEngine;
@@ -19,12 +18,12 @@ namespace BetterTrader
 
         static void InitializeRPCMethods()
         {
-            ZRoutedRpc.instance.Register("BetterTrader_RequestAdminList", new Action<long> (RPC_RequestAdminList));
-            ZRoutedRpc.instance.Register<ZPackage>("BetterTrader_SendAdminList", new Action<long, ZPackage> (RPC_SendAdminList));
-            ZRoutedRpc.instance.Register<string>("BetterTrader_RequestGotoTrader", new Action<long, string>(RPC_RequestGotoTrader));
-            ZRoutedRpc.instance.Register<Vector3>("BetterTrader_GotoTrader", new Action<long, Vector3>(RPC_GotoTrader));
-            ZRoutedRpc.instance.Register<string>("BetterTrader_RequestResetTraderCoins", new Action<long, string>(RPC_RequestResetTraderCoins));
-            ZRoutedRpc.instance.Register<int>("BetterTrader_UpdateTraderCoins", new Action<long, int>(RPC_UpdateTraderCoins));
+            ZRoutedRpc.instance.Register("BetterTrader_RequestAdminList", RPC_RequestAdminList);
+            ZRoutedRpc.instance.Register<ZPackage>("BetterTrader_SendAdminList", RPC_SendAdminList);
+            ZRoutedRpc.instance.Register<string>("BetterTrader_RequestGotoTrader", RPC_RequestGotoTrader);
+            ZRoutedRpc.instance.Register<Vector3>("BetterTrader_GotoTrader", RPC_GotoTrader);
+            ZRoutedRpc.instance.Register<string>("BetterTrader_RequestResetTraderCoins", RPC_RequestResetTraderCoins);
+            ZRoutedRpc.instance.Register<int>("BetterTrader_UpdateTraderCoins", RPC_UpdateTraderCoins);
         }
 
         static void RPC_RequestResetTraderCoins(long sender, string steamID)

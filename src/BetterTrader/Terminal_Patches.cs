@@ -52,13 +52,13 @@ namespace BetterTrader
             {"gototrader", new ConsoleCommand("gototrader","teleports directly to the Trader's position", (Console console, string[] args) => {
                     ZRoutedRpc.instance.InvokeRoutedRPC(ZRoutedRpc_Patches.GetServerPeerIDReversePatch(ZRoutedRpc.instance),
                                                             "BetterTrader_RequestGotoTrader",
-                                                            new object[] { SteamUser.GetSteamID().ToString() });
+                                                            SteamUser.GetSteamID().ToString());
                 })
             },
             {"getadminlist", new ConsoleCommand("getadminlist","prints the steamid of every admin set on the server", (Console console, string[] args) => {
                     ZRoutedRpc.instance.InvokeRoutedRPC(ZRoutedRpc_Patches.GetServerPeerIDReversePatch(ZRoutedRpc.instance),
                                                             "BetterTrader_RequestAdminList",
-                                                            new object[] { SteamUser.GetSteamID() });
+                                                            SteamUser.GetSteamID());
                     console.Print("Sending request to server for admin list!");
                 })
             }

@@ -1,6 +1,5 @@
 using BepInEx.Configuration;
 using HarmonyLib;
-using System;
 
 namespace BetterTrader
 {
@@ -11,7 +10,7 @@ namespace BetterTrader
         [HarmonyPatch("OnNewConnection")]
         static void OnNewConnectionPostfix(ZNetPeer peer)
         {
-            peer.m_rpc.Register<ZPackage>("BetterTrader_RequestServerConfig", new Action<ZRpc, ZPackage>(Game_Patches.RPC_RequestServerConfig));
+            peer.m_rpc.Register<ZPackage>("BetterTrader_RequestServerConfig", Game_Patches.RPC_RequestServerConfig);
         }
 
         // Written in the order that Game_Patches.RPC_RequestServerConfig reads
