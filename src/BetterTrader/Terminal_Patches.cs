@@ -1,7 +1,6 @@
 using HarmonyLib;
 using Steamworks;
 using System.Collections.Generic;
-using UnityEngine;
 using UnityEngine.UI;
 
 namespace BetterTrader
